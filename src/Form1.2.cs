@@ -272,6 +272,62 @@ namespace OxyScan300
    }
   }
 
+  /// <summary>
+  /// Starts mirroring the meter's screen: the port stays open and timer_mirror asks for it.
+  /// </summary>
+  private void mirrorDisplay()
+  {
+   if (openPort() == 1)
+   {
+    mirroring = true;
+    timer_mirror.Start();
+   }
+  }
+
+  private void stop_mirror()
+  {
+   timer_mirror.Stop();
+   if (mirroring)
+    closePort();
+   mirroring = false;
+   button_remote.BackColor = Color.Transparent;
+  }
+
+  private void timer_mirror_Tick(object sender, EventArgs e)
+  {
+   // The meter answers RS with its two screen lines.
+   try
+   {
+    openPort();
+    serialConnect();
+    serialPort1.Write("RS\n");
+    string[] screen = serialPort1.ReadLine().Split('\t');
+    label_screen.Text = screen[1] + "\n" + screen[2];
+   }
+   catch
+   {
+    stop_mirror();
+   }
+  }
+
+  /// <summary>
+  /// Sends one key as a line while mirroring; otherwise nothing is sent.
+  /// </summary>
+  private void send_keypress(char key)
+  {
+   if (mirroring && openPort() == 1)
+   {
+    try
+    {
+     serialPort1.Write(key + "\n");
+    }
+    catch
+    {
+     stop_mirror();
+    }
+   }
+  }
+
   private void label7_Click_1(object sender, EventArgs e)
   {
 
@@ -1169,6 +1225,45 @@ namespace OxyScan300
    progressBar_cal.Visible = false;
    groupBox_cal.Visible = false;
    wait_for_ok = false;
+  }
+
+  /// <summary>
+  /// Reads the meter's progress lines (UP and the percent) during a calibration step. At 100 the
+  /// step is done and OK closes the panel; a timeout ends the step as Cancel does.
+  /// </summary>
+  private void timer4_Tick(object sender, EventArgs e)
+  {
+   ResourceManager rc_manager = new System.Resources.ResourceManager(typeof(Form1));
+   try
+   {
+    string line = serialPort1.ReadLine();
+    if (!line.StartsWith("UP"))
+     return;
+    int percent = Convert.ToInt32(line.Substring(2));
+    progressBar_cal.Value = percent;
+    progressBar_cal.Visible = true;
+    label_cal_prog.Text = percent + " %";
+    label_cal_prog.Visible = true;
+    if (percent >= 100)
+    {
+     timer4.Enabled = false;
+     closePort();
+     serialPort1.ReadTimeout = 3000;
+     label_cal.Text = rc_manager.GetString("STR_CAL_DONE");
+     button_cal_stop.Visible = false;
+     button_cal_ok.Visible = true;
+     wait_for_ok = true;
+    }
+   }
+   catch
+   {
+    // Cancel can only send X while the port is still open.
+    if (!serialPort1.IsOpen)
+     timer4.Enabled = false;
+    button31_Click(sender, e);
+    closePort();
+    serialPort1.ReadTimeout = 3000;
+   }
   }
 
   private void button_cal_ok_Click(object sender, EventArgs e)

@@ -5,11 +5,149 @@ using System.Data;
 using System.IO.Ports;
 using System.Net.Sockets;
 using System.Resources;
+using System.Configuration;
 
 namespace OxyScan300
 {
     public partial class Form1 : Form
     {
+        private string PORT = "";
+        private string answere = "";
+        private string response = "";
+        private bool menu_active = false;
+        private bool time_autosync = false;
+        private int device_language = 0;
+        private int ch0type = 0;
+        private bool update_live_readings = false;
+        private bool enableTCPserver = false;
+        private int TCPserverPort = 0;
+        private bool mirroring = false;
+        private bool wait_for_ok = false;
+        private string cal_next_cmd = "";
+        private string[] preferencies_settings, ls_settings, memory_settings, display_settings, calibration_settings, alarm_settings;
+        private string[] timed_write_tab = { "" };
+
+        public Form1()
+        {
+            InitializeComponent();
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            device_info();
+        }
+
+        private void button_device_Click(object sender, EventArgs e)
+        {
+            device_info();
+        }
+
+        /// <summary>
+        /// Loads PORT from the PORT setting, shows the Device page and reads the meter's identity
+        /// (RI) and preferences (RT). The Remote button shows only when the meter answered.
+        /// </summary>
+        private void device_info()
+        {
+            System.Resources.ResourceManager rm
+                = new System.Resources.ResourceManager(typeof(Form1));
+            stop_mirror();
+            button_remote.Visible = false;
+            PORT = ConfigurationManager.AppSettings["PORT"] ?? "";
+            string port = PORT;
+            customTabControl1.SelectedTab = tabPage1;
+            if (read_settings("RI\n") == 1)
+            {
+                string[] info = response.Split('\t');
+                pictureBox_OD.Visible = info[1] == "OD";
+                pictureBox_LAB.Visible = !pictureBox_OD.Visible;
+                label_device.Text = string.Format(rm.GetString("STR_DEVICE"), info[1], info[2], info[3], port);
+                read_settings_preferencies();
+                button_remote.Visible = true;
+            }
+            else
+            {
+                pictureBox_OD.Visible = false;
+                pictureBox_LAB.Visible = false;
+                label_device.Text = string.Format(rm.GetString("STR_NO_METER"), port);
+            }
+        }
+
+        /// <summary>
+        /// Opens serialPort1 on PORT unless it is open already. Returns 1 when the port is usable.
+        /// </summary>
+        private int openPort()
+        {
+            if (PORT.Length == 0)
+                return 0;
+            if (serialPort1.IsOpen)
+                return 1;
+            try
+            {
+                serialPort1.PortName = PORT;
+                serialPort1.Open();
+                return 1;
+            }
+            catch
+            {
+                return 0;
+            }
+        }
+
+        private void closePort()
+        {
+            if (serialPort1.IsOpen)
+                serialPort1.Close();
+        }
+
+        /// <summary>
+        /// Drops stale input on the open port. Returns 1 when the port is open.
+        /// </summary>
+        private int serialConnect()
+        {
+            if (!serialPort1.IsOpen)
+                return 0;
+            serialPort1.DiscardInBuffer();
+            return 1;
+        }
+
+        /// <summary>
+        /// Sends a read command and keeps the reply line in response. Returns 1 when the reply
+        /// begins with the command's two-character code, 0 when it does not or nothing was sent,
+        /// and -1 on a serial error, which also clears PORT.
+        /// </summary>
+        private int read_settings(string command)
+        {
+            int ret = 0;
+            if (openPort() == 1)
+            {
+                if (serialConnect() == 1)
+                {
+                    try
+                    {
+                        serialPort1.Write(command);
+                        response = serialPort1.ReadLine();
+                        if (response.StartsWith(command.Substring(0, 2)))
+                            ret = 1;
+                    }
+                    catch
+                    {
+                        PORT = "";
+                        ret = -1;
+                    }
+                }
+                closePort();
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Sends a whole record: its fields joined by tabs, ended by a new line.
+        /// </summary>
+        private int write_settings(string[] tab)
+        {
+            return write_settings(string.Join("\t", tab) + "\n");
+        }
+
         /// <summary>
         /// Sends one command line and checks the echoed code. Returns 1 on a matching reply, 0 on a
         /// mismatch or when nothing was sent (menu inactive, port not opened, or PORT empty), and
