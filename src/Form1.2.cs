@@ -384,7 +384,7 @@ namespace OxyScan300
    {
     selected_index = comboBox_FA1.SelectedIndex;
 
-    // Index 0 disables the controls without writing. Index n sends n - 1 as the alarm source.
+    // Index 0 disables the channel and its controls. Index n sends n - 1 as the alarm source.
     if (selected_index == 0)
     {
      alarm_settings[11] = "0";
@@ -395,8 +395,8 @@ namespace OxyScan300
      alarm_settings[11] = "1";
      visible = true;
      alarm_settings[12] = Convert.ToString(selected_index - 1);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
 
     label_FA1.Enabled = visible;
     comboBox_FAS1.Enabled = visible;
@@ -539,8 +539,7 @@ namespace OxyScan300
 
      temp_int = comboBox_RCU1.SelectedIndex;
      // Mode 2 sets bit 128 on the unit index (unit 3 becomes 131) and shows the OFF label. Any
-     // other non-zero mode is written without it and shows ON. Mode 0 only disables the controls
-     // and writes nothing.
+     // other non-zero mode is written without it and shows ON. Mode 0 disables the relay.
      if (selected_index == 2)
      {
       temp_int += 128;
@@ -549,8 +548,8 @@ namespace OxyScan300
      else
       label_RC1.Text = rc_manager.GetString("STR_ON_AT");
      alarm_settings[20] = Convert.ToString(temp_int);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
     numericUpDown_RCON1.Enabled = enabled;
     label_RC1.Enabled = enabled;
     numericUpDown_RCOFF1.Enabled = enabled;
@@ -596,8 +595,8 @@ namespace OxyScan300
      else
       label_RC2.Text = rc_manager.GetString("STR_ON_AT");
      alarm_settings[24] = Convert.ToString(temp_int);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
     numericUpDown_RCON2.Enabled = enabled;
     label_RC2.Enabled = enabled;
     numericUpDown_RCOFF2.Enabled = enabled;
@@ -767,8 +766,8 @@ namespace OxyScan300
      else
       label_RC3.Text = rc_manager.GetString("STR_ON_AT");
      alarm_settings[28] = Convert.ToString(temp_int);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
     numericUpDown_RCON3.Enabled = enabled;
     label_RC3.Enabled = enabled;
     numericUpDown_RCOFF3.Enabled = enabled;
@@ -803,8 +802,8 @@ namespace OxyScan300
      else
       label_RC4.Text = rc_manager.GetString("STR_ON_AT");
      alarm_settings[32] = Convert.ToString(temp_int);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
     numericUpDown_RCON4.Enabled = enabled;
     label_RC4.Enabled = enabled;
     numericUpDown_RCOFF4.Enabled = enabled;
@@ -1016,8 +1015,8 @@ namespace OxyScan300
      alarm_settings[15] = "1";
      enabled = true;
      alarm_settings[16] = Convert.ToString(selected_index - 1);
-     write_settings(alarm_settings);
     }
+    write_settings(alarm_settings);
     label_FA2.Enabled = enabled;
     comboBox_FAS2.Enabled = enabled;
     numericUpDown_FA2.Enabled = enabled;

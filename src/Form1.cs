@@ -770,9 +770,7 @@ namespace OxyScan300
                 if (channel_enable) comboBox_FA2.SelectedIndex = sval + 1;
                 else comboBox_FA2.SelectedIndex = 0;
                 sval = Convert.ToInt32(alarm_settings[i++]);
-                // For this channel bit 7 is taken as it is, not inverted, so 0x83 gives flag index
-                // 1.
-                itemp = (sval & 0x80) >> 7;
+                itemp = 1 - ((sval & 0x80) >> 7);
                 sval = sval & (255 - 128);
                 comboBox_FAS2.SelectedIndex = itemp;
                 comboBox_FAU2.SelectedIndex = sval;
@@ -849,9 +847,7 @@ namespace OxyScan300
                 numericUpDown_RCOFF4.Enabled = channel_enable;
                 comboBox_RCU4.Enabled = channel_enable;
                 sval = Convert.ToInt32(alarm_settings[i++]);
-                // For this relay the bit 7 flag is inverted before use, so a clear bit 7 selects
-                // list entry 2 and the "off at" label.
-                itemp = 1 - ((sval & 0x80) >> 7);
+                itemp = (sval & 0x80) >> 7;
                 sval = sval & (255 - 128);
                 if (channel_enable) comboBox_RC4.SelectedIndex = itemp + 1;
                 else comboBox_RC4.SelectedIndex = 0;
