@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Resources;
 using System.Threading;
@@ -50,6 +51,38 @@ namespace Tests
         {
             Get<TabControl>("tabControl1").SelectedIndex = index;
             Pump(100);
+        }
+
+        /// <summary>Clicks a button that has no field of its own, by its text.</summary>
+        protected void Press(string page, string text)
+        {
+            foreach (Control control in Get<TabPage>(page).Controls)
+                if (control.Text == text)
+                    ((Button)control).PerformClick();
+            Pump(100);
+        }
+
+        /// <summary>Runs the action, answers OK to each message box it shows and returns their texts.</summary>
+        protected List<string> AnswerOk(Action action)
+        {
+            List<string> shown = new List<string>();
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (Form open in Application.OpenForms)
+                        if (open != form && open.Visible)
+                        {
+                            FieldInfo text = open.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                            shown.Add(text == null ? open.Text : (string)text.GetValue(open));
+                            open.DialogResult = DialogResult.OK;
+                            break;
+                        }
+                };
+                timer.Start();
+                action();
+            }
+            return shown;
         }
 
         /// <summary>Field i of the record that the stand-in holds.</summary>
