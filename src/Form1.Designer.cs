@@ -200,10 +200,11 @@ namespace OxyScan300
             button_DO100 = Btn(page, "DO 100 %", 10, 85, button19_Click_1, 110);
             groupBox_cal = Place(page, new GroupBox { Visible = false }, "Calibration", 10, 125, 500, 200);
             label_cal = Place(groupBox_cal, new Label(), "", 10, 20, 480, 90);
-            label_cal_prog = Place(groupBox_cal, new Label(), "", 10, 118, 90);
-            progressBar_cal = Place(groupBox_cal, new ProgressBar(), "", 110, 115, 370, 20);
+            label_cal_prog = Place(groupBox_cal, new Label { Visible = false }, "", 10, 118, 90);
+            progressBar_cal = Place(groupBox_cal, new ProgressBar { Visible = false }, "", 110, 115, 370, 20);
             button_cal_ok = Btn(groupBox_cal, "OK", 10, 155, button_cal_ok_Click);
             button_cal_stop = Btn(groupBox_cal, "Cancel", 100, 155, button31_Click);
+            button_cal_ok.Visible = button_cal_stop.Visible = false;
 
             // Alarm
             page = tabPage_alarm;
