@@ -1037,8 +1037,9 @@ namespace OxyScan300
         private void comboBox_apo_SelectedIndexChanged(object sender, EventArgs e)
         {
             // A new timeout is sent only while auto power-off is on. Otherwise the choice waits
-            // until the on button is pressed.
-            if (button_apo_on.BackColor == Color.Lime)
+            // until the on button is pressed. While the screen is filled (menu_active false) the
+            // meter's own fields, its clock among them, are left as read.
+            if (menu_active && button_apo_on.BackColor == Color.Lime)
             {
                 display_settings[5] = Convert.ToString((comboBox_apo.SelectedIndex + 1) * 60);
                 button_sendtime_Click(sender, e);

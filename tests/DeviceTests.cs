@@ -48,6 +48,7 @@ namespace Tests
             Assert.Same(Get<TabPage>("tabPage4"), Get<TabControl>("customTabControl1").SelectedTab);
             Assert.Equal(Color.Lime, Get<Button>("button_mV").BackColor);
             Assert.Equal(11, Get<TrackBar>("trackBar_contrast").Value);
+            Assert.Equal(new System.DateTime(2026, 12, 14, 12, 0, 0), Get<DateTimePicker>("dateTimePicker1").Value);
         }
 
         [Fact]
