@@ -346,7 +346,7 @@ namespace OxyScan300
   private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
   {
    int selected_index;
-   bool visible=true;
+   bool enabled=true;
 
    if (menu_active)
    {
@@ -358,13 +358,13 @@ namespace OxyScan300
 
     // Code 0 disables the remaining alarm controls. The setting is still written.
     if (selected_index == 0)
-     visible = false;
+     enabled = false;
 
-    label_DA1.Enabled = visible;
-    comboBox_DAS1.Enabled = visible;
-    numericUpDown_A1.Enabled = visible;
-    comboBox_DAU1.Enabled = visible;
-    comboBox_DAI1.Enabled = visible;
+    label_DA1.Enabled = enabled;
+    comboBox_DAS1.Enabled = enabled;
+    numericUpDown_A1.Enabled = enabled;
+    comboBox_DAU1.Enabled = enabled;
+    comboBox_DAI1.Enabled = enabled;
 
     write_settings(alarm_settings);
    }
@@ -378,7 +378,7 @@ namespace OxyScan300
   private void comboBox12_SelectedIndexChanged(object sender, EventArgs e)
   {
    int selected_index;
-   bool visible = true;
+   bool enabled = true;
 
    if (menu_active)
    {
@@ -388,20 +388,20 @@ namespace OxyScan300
     if (selected_index == 0)
     {
      alarm_settings[11] = "0";
-     visible = false;
+     enabled = false;
     }
     else
     {
      alarm_settings[11] = "1";
-     visible = true;
+     enabled = true;
      alarm_settings[12] = Convert.ToString(selected_index - 1);
     }
     write_settings(alarm_settings);
 
-    label_FA1.Enabled = visible;
-    comboBox_FAS1.Enabled = visible;
-    numericUpDown_FA1.Enabled = visible;
-    comboBox_FAU1.Enabled = visible;
+    label_FA1.Enabled = enabled;
+    comboBox_FAS1.Enabled = enabled;
+    numericUpDown_FA1.Enabled = enabled;
+    comboBox_FAU1.Enabled = enabled;
    }
   }
 
@@ -720,20 +720,20 @@ namespace OxyScan300
    if (menu_active)
    {
     int selected_index;
-    bool visible = true;
+    bool enabled = true;
 
     selected_index = comboBox_DA2.SelectedIndex;
     selected_index = ((selected_index & 1) << 1) + ((selected_index & 2) >> 1);
     alarm_settings[7] = Convert.ToString(selected_index);
 
     if (selected_index == 0)
-     visible = false;
+     enabled = false;
 
-    label_DA2.Enabled = visible;
-    comboBox_DAS2.Enabled = visible;
-    numericUpDown_A2.Enabled = visible;
-    comboBox_DAU2.Enabled = visible;
-    comboBox_DAI2.Enabled = visible;
+    label_DA2.Enabled = enabled;
+    comboBox_DAS2.Enabled = enabled;
+    numericUpDown_A2.Enabled = enabled;
+    comboBox_DAU2.Enabled = enabled;
+    comboBox_DAI2.Enabled = enabled;
 
     write_settings(alarm_settings);
    }
