@@ -1069,7 +1069,7 @@ namespace OxyScan300
 
   private int cal_precheck(string command)
   {
-      int answere;
+      int result;
       ResourceManager rc_manager = new System.Resources.ResourceManager(typeof(Form1));
 
       groupBox_cal.Visible = true;
@@ -1078,12 +1078,12 @@ namespace OxyScan300
 
       write_settings(command);
 
-      // The local shadows the field, hence this.answere. The first two reply characters are
-      // dropped and the rest must parse as an integer, or Convert throws.
-      answere = Convert.ToInt32(this.answere.Remove(0,2));
+      // The first two reply characters are dropped and the rest must parse as an integer, or
+      // Convert throws.
+      result = Convert.ToInt32(answere.Remove(0,2));
 
       // Codes not listed here leave the "wait" text showing.
-      switch( answere)
+      switch( result)
       {
         case 1 : label_cal.Text = rc_manager.GetString("STR_CAL_NONTC"); break;
         case 2 : label_cal.Text = rc_manager.GetString("STR_CAL_DO_LOW"); break;
@@ -1092,7 +1092,7 @@ namespace OxyScan300
       case 12: label_cal.Text = rc_manager.GetString("STR_CAL_NONTC"); break;
     }
 
-    return answere;
+    return result;
   }
 
     private void button19_Click_1(object sender, EventArgs e)
