@@ -22,9 +22,9 @@ namespace OxyScan300
    display_settings[9] = Convert.ToString(dateTimePicker1.Value.Day);
    display_settings[10] = Convert.ToString(dateTimePicker1.Value.Month);
    // The year is sent as its offset from 2000 and capped at 99.
-   int x = dateTimePicker1.Value.Year - 2000;
-   if (x < 100)
-    display_settings[11] = Convert.ToString(x);
+   int year_offset = dateTimePicker1.Value.Year - 2000;
+   if (year_offset < 100)
+    display_settings[11] = Convert.ToString(year_offset);
    else
     display_settings[11] = "99";
 
@@ -471,7 +471,7 @@ namespace OxyScan300
   /// </summary>
   IPAddress LocalIPAddress()
   {
-   IPAddress returnippadr = null;
+   IPAddress address = null;
 
    try
    {
@@ -479,14 +479,14 @@ namespace OxyScan300
     {
      if (ipaddr.AddressFamily.ToString() == "InterNetwork")
      {
-      returnippadr = ipaddr;
+      address = ipaddr;
      }
     }
    }
    catch 
    {
    }
-   return returnippadr;
+   return address;
   }
 
   private void button_alarm_on_Click(object sender, EventArgs e)
