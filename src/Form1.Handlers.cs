@@ -665,9 +665,7 @@ namespace OxyScan300
   {
    if (menu_active)
    {
-    int selected_index = comboBox_DAI2.SelectedIndex;
-
-    alarm_settings[10] = Convert.ToString(selected_index);
+    alarm_settings[10] = Convert.ToString(comboBox_DAI2.SelectedIndex);
     write_settings(alarm_settings);
    }
   }
@@ -676,9 +674,7 @@ namespace OxyScan300
   {
    if (menu_active)
    {
-    int selected_index = comboBox_DAI1.SelectedIndex;
-
-    alarm_settings[6] = Convert.ToString(selected_index);
+    alarm_settings[6] = Convert.ToString(comboBox_DAI1.SelectedIndex);
     write_settings(alarm_settings);
    }
   }

@@ -225,10 +225,8 @@ namespace OxyScan300
                     preferencies_settings = response.Split('\t');
                     int sval = Convert.ToInt32(preferencies_settings[1]);
                     if (sval != 0) time_autosync = true; else time_autosync = false;
-                    sval = Convert.ToInt32(preferencies_settings[2]);
-                    device_language = sval;
-                    sval = Convert.ToInt32(preferencies_settings[3]);
-                    ch0type = sval;
+                    device_language = Convert.ToInt32(preferencies_settings[2]);
+                    ch0type = Convert.ToInt32(preferencies_settings[3]);
                     // A nonzero channel type disables tabPage7 and checks the TDG menu entry
                     // instead of DO.
                     if (ch0type > 0)
