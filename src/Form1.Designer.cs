@@ -212,6 +212,7 @@ namespace OxyScan300
             object[] signs = { "<", ">" };
             object[] sources = { "Off", "DO", "Temperature", "Pressure" };
             object[] relays = { "Off", "On at", "Off at" };
+            object[] inputs = { "Input 1", "Input 2", "Input 3", "Input 4" };
             button_alarm_on = Btn(page, "Alarm on", 10, 10, button_alarm_on_Click);
             button_alarm_off = Btn(page, "Alarm off", 95, 10, button_alarm_off_Click);
             comboBox_alarm_interval = Combo(page, 190, 12, 100, comboBox_alarm_interval_SelectedIndexChanged, "1 s", "5 s", "10 s", "30 s", "1 min", "5 min");
@@ -223,13 +224,13 @@ namespace OxyScan300
             comboBox_DAS1 = Combo(page, 250, 52, 45, comboBox_DAS1_SelectedIndexChanged, signs);
             numericUpDown_A1 = Number(page, 300, 52, -100000, 100000, numericUpDown_A1_ValueChanged);
             comboBox_DAU1 = Combo(page, 395, 52, 80, comboBox_DAU1_SelectedIndexChanged, units);
-            comboBox_DAI1 = Combo(page, 480, 52, 90, comboBox_DAI1_SelectedIndexChanged, "Input 1", "Input 2", "Input 3", "Input 4");
+            comboBox_DAI1 = Combo(page, 480, 52, 90, comboBox_DAI1_SelectedIndexChanged, inputs);
             comboBox_DA2 = Combo(page, 55, 82, 110, comboBox_DA2_SelectedIndexChanged, "Off", "Output 2", "Output 1", "Output 1+2");
             label_DA2 = Place(page, new Label(), "Alarm at", 175, 85, 70);
             comboBox_DAS2 = Combo(page, 250, 82, 45, comboBox_DAS2_SelectedIndexChanged, signs);
             numericUpDown_A2 = Number(page, 300, 82, -100000, 100000, numericUpDown_A2_ValueChanged);
             comboBox_DAU2 = Combo(page, 395, 82, 80, comboBox_DAU2_SelectedIndexChanged, units);
-            comboBox_DAI2 = Combo(page, 480, 82, 90, comboBox_DAI2_SelectedIndexChanged, "Input 1", "Input 2", "Input 3", "Input 4");
+            comboBox_DAI2 = Combo(page, 480, 82, 90, comboBox_DAI2_SelectedIndexChanged, inputs);
             comboBox_FA1 = Combo(page, 55, 112, 110, comboBox12_SelectedIndexChanged, sources);
             label_FA1 = Place(page, new Label(), "Alarm at", 175, 115, 70);
             comboBox_FAS1 = Combo(page, 250, 112, 45, comboBox_FAS1_SelectedIndexChanged, signs);
